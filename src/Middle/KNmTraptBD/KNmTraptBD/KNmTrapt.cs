@@ -1,0 +1,521 @@
+using System;
+using System.Runtime.InteropServices;
+using System.ServiceModel;
+using KactusDiscovery;
+
+
+namespace KNmTraptBD
+{
+    [Guid("1707FEBB-74DA-4256-A934-7602DB812BC1")]
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    [ComVisible(true), ProgId("KNmTraptBD.KNmTrapt")]
+    public class KNmTrapt : Midas.IAppServer, IDisposable, IKNmTrapt
+    {
+        private ServiceReference.IKNmTraptWCF com;
+        private object g_data_in;
+        private object g_data_out;
+        private string g_Txterror;
+        private string g_valueA;
+        private string g_valueB;
+        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        #region Constructor
+
+        public KNmTrapt()
+        {
+        }
+
+        private void InicializaServer()
+        {
+            Set_Appserver(g_valueA, g_valueB);
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            {
+                throw new COMException(g_Txterror);
+            }
+        }
+
+        #endregion
+        #region IAppServer Members
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            object val;
+            try
+            {
+                val= com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (val == null)
+                    return DBNull.Value;
+                return val;
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                val = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (val == null)
+                    return DBNull.Value;
+                return val;
+            }
+            catch (TimeoutException)
+            {
+                this.InicializaServer();
+                val = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (val == null)
+                    return DBNull.Value;
+                return val;
+            }
+            catch (Exception Ex)
+            {
+                throw new COMException(Ex.GetType().FullName + Ex.Message);
+            }
+        }
+
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
+        {
+            if (CommandText == null)
+                CommandText = "";
+            if (Params is System.DBNull)
+                Params = "";
+
+            object[] Params2;
+            if (Params is object[] && !(Params is System.DBNull))
+                Params2 = (object[])Params;
+            else
+            {
+                Params2 = new object[1];
+                Params2[0] = Params;
+            }
+            object val;
+            try
+            {
+                val = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                Params = "";
+                return val;
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                val =  com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                Params = "";
+                return val;
+            }
+            catch (TimeoutException)
+            {
+                this.InicializaServer();
+                val = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                Params = "";
+                return val;
+            }
+            catch (Exception Ex)
+            {
+                throw new COMException(Ex.GetType().FullName + Ex.Message);
+            }
+        }
+
+        public object AS_DataRequest(string ProviderName, object Data)
+        {
+            object[] Data2;
+            if (!(Data is System.DBNull))
+                Data2 = (object[])Data;
+            else
+            {
+                Data2 = new object[1];
+                Data2[0] = "";
+            }
+            try
+            {
+                return com.AS_DataRequest(ProviderName, Data2);
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                 return com.AS_DataRequest(ProviderName, Data2);
+            }
+            catch (TimeoutException TEx)
+            {
+                throw new COMException(TEx.GetType().FullName +  this.Message);
+            }
+            catch (Exception Ex)
+            {
+                throw new COMException(Ex.GetType().FullName + Ex.Message);
+            }
+        }
+
+        public object AS_GetProviderNames()
+        {
+            try
+            {
+                return com.AS_GetProviderNames();
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                return com.AS_GetProviderNames();
+            }
+            catch (TimeoutException TEx)
+            {
+                throw new COMException(TEx.GetType().FullName + this.Message);
+            }
+            catch (Exception Ex)
+            {
+                throw new COMException(Ex.GetType().FullName + Ex.Message);
+            }
+        }
+
+        public object AS_GetParams(string ProviderName, ref object OwnerData)
+        {
+            try
+            {
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (TimeoutException TEx)
+            {
+                throw new COMException(TEx.GetType().FullName + this.Message);
+            }
+            catch (Exception Ex)
+            {
+                throw new COMException(Ex.GetType().FullName + Ex.Message);
+            }
+        }
+
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
+        {
+            try
+            {
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (TimeoutException TEx)
+            {
+                throw new COMException(TEx.GetType().FullName + this.Message);
+            }
+            catch (Exception Ex)
+            {
+                throw new COMException(Ex.GetType().FullName + Ex.Message);
+            }
+        }
+
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
+        {
+            try
+            {
+                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (TimeoutException TEx)
+            {
+                throw new COMException(TEx.GetType().FullName + this.Message );
+            }
+            catch (Exception Ex)
+            {
+                throw new COMException(Ex.GetType().FullName + Ex.Message );
+            }
+        }
+
+
+
+     #endregion
+
+        #region IDisposable Members
+
+        public void Dispose()
+        {
+            if (com != null)
+            {
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
+                    ((IClientChannel)com).Abort();
+                else
+                   ((IClientChannel)com).Close();
+            }
+        }
+
+        #endregion
+
+        #region Metodos
+
+        public void Set_Appserver(string valueA, string valueB)
+        {
+            g_valueA = valueA;
+            g_valueB = valueB;
+            com = new ServiceWrapper<KNmTraptBD.ServiceReference.IKNmTraptWCF>(valueA, valueB).Channel;
+        }
+
+        #endregion
+
+        #region Metodos IKNmTrapt
+
+        public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
+        {
+            try
+            {
+                g_data_in = p_data_in;
+                object[] pdata;
+                int val;
+                val = com.ProgramLogin((object[])p_data_in, out pdata, out p_txtError);
+                p_data_out = pdata;
+                return val;
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                p_data_out = 0;
+                p_txtError = ex.Message;
+                return 0;
+            }
+            catch (TimeoutException ex)
+            {
+                p_data_out = 0;
+                p_txtError = ex.Message;
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.Message);
+            }
+        }
+
+        public int Generic(object pDataIN, out object pDataOUT)
+        {
+            object[] g_dataIN;
+            if (pDataIN is System.DBNull)
+            {
+                g_dataIN = new object[1];
+                g_dataIN[0] = "";
+            }
+            else
+            {
+                g_dataIN = (object[])pDataIN;
+            }
+            try
+            {
+                object[] g_dataout;
+                int val;
+                val = com.Generic((object[])g_dataIN, out g_dataout);
+                pDataOUT = g_dataout;
+                return val;
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + this.Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + this.Message);
+            }
+            catch (Exception Ex)
+            {
+                throw new COMException(Ex.GetType().FullName + Ex.Message);
+            }
+        }
+
+        public DateTime BuscarFechaServidor()
+        {
+            try
+            {
+                return com.BuscarFechaServidor();
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public void ActualizarSalidas(string pStCodProg)
+        {
+            try
+            {
+                com.ActualizarSalidas(pStCodProg);
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+        {
+            try
+            {
+                object[] pDataOUT1;
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
+                pDataOUT = pDataOUT1;
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public int GenerarRMT(object pDataIN)
+        {
+            try
+            {
+                int val;
+                val = com.GenerarRMT((object[])pDataIN);
+                return val;
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public void AsignaEmpresa(object pDataIN)
+        {
+            try
+            {
+
+                com.AsignaEmpresa((object[])pDataIN);
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+        {
+            object[] pDataOUT1;
+            int val;
+            try
+            {
+                val = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
+                pDataOUT = pDataOUT1;
+                return val;
+            }
+            catch (FaultException FEx)
+            {
+                throw new COMException(FEx.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                val = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
+                pDataOUT = pDataOUT1;
+                return val;
+            }
+            catch (TimeoutException)
+            {
+                this.InicializaServer();
+                val = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
+                pDataOUT = pDataOUT1;
+                return val;
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+        #endregion
+
+        #region Event Channels
+        private void OnChannelFaulted(object sender, EventArgs e)
+        {
+        }
+        #endregion
+    }
+}
