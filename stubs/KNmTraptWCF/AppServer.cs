@@ -22,8 +22,7 @@ namespace KNmTraptWCF
         public static void Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 8090;
-            Open(port);
-            Console.WriteLine("KNmTraptWCF en net.tcp://localhost:" + port + "/IKNmTraptWCF");
+            Console.WriteLine("KNmTraptWCF en " + Open(port).Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 

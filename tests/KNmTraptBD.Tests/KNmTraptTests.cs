@@ -35,11 +35,11 @@ namespace KNmTraptBD.Tests
             host.Abort();
         }
 
-        private int Login(string password)
+        private void Login(string password)
         {
             object dataOut;
             string error;
-            return trapt.ProgramLogin(new object[] { "ana", password }, out dataOut, out error);
+            trapt.ProgramLogin(new object[] { "ana", password }, out dataOut, out error);
         }
 
         private void Save(string provider, string rows)
