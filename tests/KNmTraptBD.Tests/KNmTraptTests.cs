@@ -164,6 +164,11 @@ namespace KNmTraptBD.Tests
             LoseSession();
             int recsOut;
             Assert.Equal("Usuario y clave son obligatorios", Assert.Throws<COMException>(() => Read("clientes", out recsOut)).Message);
+            LoseSession();
+            object dataOut;
+            string error;
+            Assert.Equal(1, trapt.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error));
+            Assert.NotEmpty(error);
         }
     }
 }
