@@ -10,11 +10,11 @@ namespace KactusDiscovery
     {
         private T channel;
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
             EndpointAddress address = new EndpointAddress(
-                string.Format("net.tcp://{0}:{1}/{2}", valueA, valueB, typeof(T).Name));
+                string.Format("net.tcp://{0}:{1}/{2}", host, port, typeof(T).Name));
             channel = new ChannelFactory<T>(binding, address).CreateChannel();
         }
 
