@@ -11,7 +11,7 @@ namespace KNmTraptBD
     [ComVisible(true), ProgId("KNmTraptBD.KNmTrapt")]
     public class KNmTrapt : Midas.IAppServer, IDisposable, IKNmTrapt
     {
-        private ServiceReference.IKNmTraptWCF com;
+        private ServiceReference.IKNmTraptWCF channel;
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
@@ -40,7 +40,7 @@ namespace KNmTraptBD
             object val;
             try
             {
-                val= com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                val= channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (val == null)
                     return DBNull.Value;
                 return val;
@@ -52,7 +52,7 @@ namespace KNmTraptBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                val = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                val = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (val == null)
                     return DBNull.Value;
                 return val;
@@ -60,7 +60,7 @@ namespace KNmTraptBD
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                val = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                val = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (val == null)
                     return DBNull.Value;
                 return val;
@@ -89,7 +89,7 @@ namespace KNmTraptBD
             object val;
             try
             {
-                val = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                val = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
                 Params = "";
                 return val;
             }
@@ -100,14 +100,14 @@ namespace KNmTraptBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                val =  com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                val =  channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
                 Params = "";
                 return val;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                val = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                val = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
                 Params = "";
                 return val;
             }
@@ -129,7 +129,7 @@ namespace KNmTraptBD
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, Data2);
+                return channel.AS_DataRequest(ProviderName, Data2);
             }
             catch (FaultException FEx)
             {
@@ -138,7 +138,7 @@ namespace KNmTraptBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                 return com.AS_DataRequest(ProviderName, Data2);
+                 return channel.AS_DataRequest(ProviderName, Data2);
             }
             catch (TimeoutException TEx)
             {
@@ -154,7 +154,7 @@ namespace KNmTraptBD
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (FaultException FEx)
             {
@@ -163,7 +163,7 @@ namespace KNmTraptBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (TimeoutException TEx)
             {
@@ -179,7 +179,7 @@ namespace KNmTraptBD
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException FEx)
             {
@@ -188,7 +188,7 @@ namespace KNmTraptBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException TEx)
             {
@@ -204,7 +204,7 @@ namespace KNmTraptBD
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException FEx)
             {
@@ -213,7 +213,7 @@ namespace KNmTraptBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException TEx)
             {
@@ -229,7 +229,7 @@ namespace KNmTraptBD
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException FEx)
             {
@@ -257,12 +257,12 @@ namespace KNmTraptBD
 
         public void Dispose()
         {
-            if (com != null)
+            if (channel != null)
             {
-                if (((IClientChannel)com).State == CommunicationState.Faulted)
-                    ((IClientChannel)com).Abort();
+                if (((IClientChannel)channel).State == CommunicationState.Faulted)
+                    ((IClientChannel)channel).Abort();
                 else
-                   ((IClientChannel)com).Close();
+                   ((IClientChannel)channel).Close();
             }
         }
 
@@ -274,7 +274,7 @@ namespace KNmTraptBD
         {
             g_host = host;
             g_port = port;
-            com = new ServiceWrapper<KNmTraptBD.ServiceReference.IKNmTraptWCF>(host, port).Channel;
+            channel = new ServiceWrapper<KNmTraptBD.ServiceReference.IKNmTraptWCF>(host, port).Channel;
         }
 
         #endregion
@@ -288,7 +288,7 @@ namespace KNmTraptBD
                 g_data_in = p_data_in;
                 object[] pdata;
                 int val;
-                val = com.ProgramLogin((object[])p_data_in, out pdata, out p_txtError);
+                val = channel.ProgramLogin((object[])p_data_in, out pdata, out p_txtError);
                 p_data_out = pdata;
                 return val;
             }
@@ -330,7 +330,7 @@ namespace KNmTraptBD
             {
                 object[] g_dataout;
                 int val;
-                val = com.Generic((object[])g_dataIN, out g_dataout);
+                val = channel.Generic((object[])g_dataIN, out g_dataout);
                 pDataOUT = g_dataout;
                 return val;
             }
@@ -356,7 +356,7 @@ namespace KNmTraptBD
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
             }
             catch (FaultException FEx)
             {
@@ -380,7 +380,7 @@ namespace KNmTraptBD
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                channel.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException FEx)
             {
@@ -405,7 +405,7 @@ namespace KNmTraptBD
             try
             {
                 object[] pDataOUT1;
-                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
+                channel.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
                 pDataOUT = pDataOUT1;
             }
             catch (FaultException FEx)
@@ -431,7 +431,7 @@ namespace KNmTraptBD
             try
             {
                 int val;
-                val = com.GenerarRMT((object[])pDataIN);
+                val = channel.GenerarRMT((object[])pDataIN);
                 return val;
             }
             catch (FaultException FEx)
@@ -457,7 +457,7 @@ namespace KNmTraptBD
             try
             {
 
-                com.AsignaEmpresa((object[])pDataIN);
+                channel.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException FEx)
             {
@@ -483,7 +483,7 @@ namespace KNmTraptBD
             int val;
             try
             {
-                val = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
+                val = channel.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return val;
             }
@@ -494,14 +494,14 @@ namespace KNmTraptBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                val = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
+                val = channel.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return val;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                val = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
+                val = channel.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return val;
             }
