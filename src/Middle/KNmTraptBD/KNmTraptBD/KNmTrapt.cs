@@ -78,18 +78,18 @@ namespace KNmTraptBD
             if (Params is System.DBNull)
                 Params = "";
 
-            object[] Params2;
+            object[] paramsArray;
             if (Params is object[] && !(Params is System.DBNull))
-                Params2 = (object[])Params;
+                paramsArray = (object[])Params;
             else
             {
-                Params2 = new object[1];
-                Params2[0] = Params;
+                paramsArray = new object[1];
+                paramsArray[0] = Params;
             }
             object val;
             try
             {
-                val = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                val = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 Params = "";
                 return val;
             }
@@ -100,14 +100,14 @@ namespace KNmTraptBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                val =  channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                val =  channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 Params = "";
                 return val;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                val = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                val = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 Params = "";
                 return val;
             }
@@ -119,17 +119,17 @@ namespace KNmTraptBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] Data2;
+            object[] dataArray;
             if (!(Data is System.DBNull))
-                Data2 = (object[])Data;
+                dataArray = (object[])Data;
             else
             {
-                Data2 = new object[1];
-                Data2[0] = "";
+                dataArray = new object[1];
+                dataArray[0] = "";
             }
             try
             {
-                return channel.AS_DataRequest(ProviderName, Data2);
+                return channel.AS_DataRequest(ProviderName, dataArray);
             }
             catch (FaultException FEx)
             {
@@ -138,7 +138,7 @@ namespace KNmTraptBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                 return channel.AS_DataRequest(ProviderName, Data2);
+                 return channel.AS_DataRequest(ProviderName, dataArray);
             }
             catch (TimeoutException TEx)
             {
@@ -316,22 +316,22 @@ namespace KNmTraptBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] g_dataIN;
+            object[] dataIN;
             if (pDataIN is System.DBNull)
             {
-                g_dataIN = new object[1];
-                g_dataIN[0] = "";
+                dataIN = new object[1];
+                dataIN[0] = "";
             }
             else
             {
-                g_dataIN = (object[])pDataIN;
+                dataIN = (object[])pDataIN;
             }
             try
             {
-                object[] g_dataout;
+                object[] dataOUT;
                 int val;
-                val = channel.Generic((object[])g_dataIN, out g_dataout);
-                pDataOUT = g_dataout;
+                val = channel.Generic((object[])dataIN, out dataOUT);
+                pDataOUT = dataOUT;
                 return val;
             }
             catch (FaultException FEx)
@@ -404,9 +404,9 @@ namespace KNmTraptBD
         {
             try
             {
-                object[] pDataOUT1;
-                channel.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
-                pDataOUT = pDataOUT1;
+                object[] dataOUT;
+                channel.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOUT);
+                pDataOUT = dataOUT;
             }
             catch (FaultException FEx)
             {
@@ -479,12 +479,12 @@ namespace KNmTraptBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] pDataOUT1;
+            object[] dataOUT;
             int val;
             try
             {
-                val = channel.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
-                pDataOUT = pDataOUT1;
+                val = channel.EjecutarSQL((object[])pDataIN, out dataOUT, out pStError);
+                pDataOUT = dataOUT;
                 return val;
             }
             catch (FaultException FEx)
@@ -494,15 +494,15 @@ namespace KNmTraptBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                val = channel.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
-                pDataOUT = pDataOUT1;
+                val = channel.EjecutarSQL((object[])pDataIN, out dataOUT, out pStError);
+                pDataOUT = dataOUT;
                 return val;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                val = channel.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
-                pDataOUT = pDataOUT1;
+                val = channel.EjecutarSQL((object[])pDataIN, out dataOUT, out pStError);
+                pDataOUT = dataOUT;
                 return val;
             }
             catch (Exception ex)
