@@ -330,7 +330,7 @@ namespace KNmTraptBD
             {
                 object[] dataOUT;
                 int val;
-                val = channel.Generic((object[])dataIN, out dataOUT);
+                val = channel.Generic(dataIN, out dataOUT);
                 pDataOUT = dataOUT;
                 return val;
             }
@@ -430,9 +430,7 @@ namespace KNmTraptBD
         {
             try
             {
-                int val;
-                val = channel.GenerarRMT((object[])pDataIN);
-                return val;
+                return channel.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException FEx)
             {
